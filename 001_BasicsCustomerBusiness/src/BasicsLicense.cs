@@ -1,0 +1,9 @@
+namespace Basics.Customer.Business
+{
+    public class BasicsLicense
+    {
+        public BasicsLicense()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Basics.Customer.Business.Models
+{
+    public class TempTokenResponse
+    {
+        public string Token { get; set; }
+        public string Url { get; set; }
+    }
+}
