@@ -10,7 +10,7 @@ namespace Basics.Customer.Business
         // Current brand
         protected readonly Brand _brand; 
         // Current branmd informations
-        protected BrandInfo el;
+        protected BrandInfo _brandInfo;
         // Data of the reference power_data_T
         protected readonly RefDataContext _refDataContext;
 
@@ -25,7 +25,7 @@ namespace Basics.Customer.Business
         public BaseServices(Brand brand, BrandInfo brandInfo)
         {
             _brand = brand;
-            el = brandInfo;
+            _brandInfo = brandInfo;
         }
 
         /// <summary>

@@ -163,7 +163,7 @@ namespace Basics.Customer.Business
 
                         if (this._url.IndexOf("brand={0}") > 0)
                         {
-                            this._url = string.Format(_url, el.BrandCode, _cellDataSheet.CellRange.RangeCodeLink);
+                            this._url = string.Format(_url, _brandInfo.BrandCode, _cellDataSheet.CellRange.RangeCodeLink);
                         }
                         else
                         {

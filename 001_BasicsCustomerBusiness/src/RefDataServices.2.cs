@@ -108,6 +108,7 @@ namespace Basics.Customer.Business
                 rc.LstTemperatures = dc.All<Temperature>().OrderBy(c => c.TemperatureValue).ToList();
                 _log.Debug("Loading  : LstOilTypes");
                 rc.LstOilTypes = dc.All<OilType>().Where(o => o.Active).OrderBy(c => c.OilTypeMinTemprature).ToList();
+                rc.LstOilTypesNames = rc.LstOilTypes.GroupBy(o => o.OilTypeReference).Select(g => g.First()).ToList();
                 _log.Debug("Loading  : LstPhotoNominalVoltages");
                 rc.LstPhotoNominalVoltages = (from l in dc.All<PhotovoltaicNominalVoltage>() select l).ToList();
                 _log.Debug("Loading  : LstOverCharges");

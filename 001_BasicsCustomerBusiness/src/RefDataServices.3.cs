@@ -280,6 +280,7 @@ namespace Basics.Customer.Business
             refDataContext.LstFPBRange = lstCellRangeOrdered.Where(c => c.RangePartNumber.StartsWith("FPB")).ToList();
 
             refDataContext.LstCellRange = lstCellRangeOrdered.Where(c => c.Active).ToList();
+            refDataContext.LstCellRangePhoto = refDataContext.LstCellRange.Where(c => c.IsPhotovoltaic == true).ToList();
 
             var dictLstCellRangesByModule = new Dictionary<ModuleBasicsEnum, List<CellRange>>(refDataContext.LstModuleBasics.Count);
 

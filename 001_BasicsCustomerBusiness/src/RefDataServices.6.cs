@@ -200,15 +200,15 @@ namespace Basics.Customer.Business
         }
         public void GetListLoadCode(StandModel stand, int? loadCode, Element element, RefDataContext refDataContext)
         {
-            var lstStandEQRacksLoad = refDataContext.LstStandEQRacksLoad.
+            var lstStandEQRacksLoad = refDataContext.LstStandEQRacksLoads.
                 Where(c => c.IdentificationStandModel == stand.EQRackLoadIdentificationStandModel && (c.LoadCode == loadCode || loadCode == null)).ToList();
-            var lstStandRacksLoad = refDataContext.LstStandRacksLoad.
+            var lstStandRacksLoad = refDataContext.LstStandRacksLoads.
                 Where(c => c.IdentificationStandModel == stand.RackLoadIdentificationStandModel && (c.LoadCode == loadCode || loadCode == null)).ToList();
 
 
             if (lstStandEQRacksLoad != null && lstStandEQRacksLoad.Count > 0
                 &&
-                refDataContext.LstStandLength.Any(c => lstStandEQRacksLoad.Any(s => c.StandModelPartNumber == stand.StandModelPartNumber && c.LoadCode == s.LoadCode)
+                refDataContext.LstStandLengths.Any(c => lstStandEQRacksLoad.Any(s => c.StandModelPartNumber == stand.StandModelPartNumber && c.LoadCode == s.LoadCode)
                     && c.ManufacturedFactories.Any(t => t.ManufacturedFactoryReference == element.FactoryReference))
                  )
             {
@@ -216,7 +216,7 @@ namespace Basics.Customer.Business
             }
             else if (lstStandRacksLoad != null && lstStandRacksLoad.Count > 0
                 &&
-                refDataContext.LstStandLength.Any(c => lstStandRacksLoad.Any(s => c.StandModelPartNumber == stand.StandModelPartNumber && c.LoadCode == s.LoadCode)
+                refDataContext.LstStandLengths.Any(c => lstStandRacksLoad.Any(s => c.StandModelPartNumber == stand.StandModelPartNumber && c.LoadCode == s.LoadCode)
                     && c.ManufacturedFactories.Any(t => t.ManufacturedFactoryReference == element.FactoryReference))
                 )
             {

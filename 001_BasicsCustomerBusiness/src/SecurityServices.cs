@@ -441,7 +441,7 @@ namespace Basics.Customer.Business
                 licInfo.MachineName = Environment.MachineName;
                 licInfo.MachineDomainName = Environment.UserDomainName;
                 licInfo.OSVersion = Environment.OSVersion.VersionString + " (" + systemInfos.OSFullName + ") ";
-                licInfo.HardDiskVol = new DriveInfo("C").VolumeLabel;
+                licInfo.HardDiskVol = new DriveInfo(Path.GetPathRoot(AppDomain.CurrentDomain.BaseDirectory)).VolumeLabel;
 
                 using (var queryHelper = new Arcade.Management.QueryHelper())
                 {

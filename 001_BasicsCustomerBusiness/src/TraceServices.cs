@@ -41,6 +41,13 @@ namespace Basics.Customer.Business
             try
             {
                 _log.Debug("Start : SendTraceToServer");
+                List<StandAloneTrace> lstTraces = refDataService.LoadTraceData();
+                string responseCode = string.Empty;
+                if (UpdateTracesOnServer(lstTraces, ref responseCode))
+                {
+                    refDataService.UpdateTraces(null, null, lstTraces);
+                    UpdateTraceStatusChange();
+                }
                 _log.Debug("End   : SendTraceToServer");
             }
             catch (System.Exception ex)

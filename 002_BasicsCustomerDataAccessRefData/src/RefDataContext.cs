@@ -6,6 +6,8 @@ using Basics.Entities;
 using System.Data.Entity.ModelConfiguration.Configuration;
 using Basics.Customer.DataAccess.RefData;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Data.Common;
+using System.Data.SQLite;
 
 namespace Basics.Customer.DataAccess.RefData
 {
@@ -112,6 +114,24 @@ namespace Basics.Customer.DataAccess.RefData
             {
                 Database.Create();
             }
+        }
+
+        /// <summary>
+        /// Context over the SQLite file; an empty password opens the file without encryption.
+        /// </summary>
+        public RefDataContext(string fileName, string password, bool contextOwnsConnection)
+            : base(CreateConnection(fileName, password), contextOwnsConnection)
+        {
+        }
+
+        private static DbConnection CreateConnection(string fileName, string password)
+        {
+            var builder = new SQLiteConnectionStringBuilder { DataSource = fileName };
+            if (!string.IsNullOrEmpty(password))
+            {
+                builder.Password = password;
+            }
+            return new SQLiteConnection(builder.ConnectionString);
         }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
