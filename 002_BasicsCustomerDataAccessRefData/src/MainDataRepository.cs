@@ -85,8 +85,18 @@ namespace Basics.Customer.DataAccess.RefData
             var _resetSet = filter != null ? DbSet<T>().Where(filter).AsQueryable() : DbSet<T>().AsQueryable();
 
             total = _resetSet.Count();
-            _resetSet = skipCount == 0 ? _resetSet.Take(size) : _resetSet.Skip(skipCount).Take(size);
+            _resetSet = skipCount == 0 ? _resetSet.Take(size) : OrderByKey(_resetSet).Skip(skipCount).Take(size);
             return _resetSet.AsQueryable().AsNoTracking();
+        }
+
+        // LINQ to Entities skips only in a sorted query: pages follow the entity's first key member.
+        private IQueryable<T> OrderByKey<T>(IQueryable<T> source) where T : class
+        {
+            var keyName = ((IObjectContextAdapter)Context).ObjectContext.CreateObjectSet<T>().EntitySet.ElementType.KeyMembers[0].Name;
+            var parameter = Expression.Parameter(typeof(T), "e");
+            var key = Expression.Property(parameter, keyName);
+            var orderBy = typeof(Queryable).GetMethods().First(m => m.Name == "OrderBy" && m.GetParameters().Length == 2).MakeGenericMethod(typeof(T), key.Type);
+            return (IQueryable<T>)orderBy.Invoke(null, new object[] { source, Expression.Lambda(key, parameter) });
         }
 
         public bool Contains<T>(Expression<Func<T, bool>> predicate) where T : class

@@ -117,11 +117,13 @@ namespace Basics.Customer.DataAccess.RefData
         }
 
         /// <summary>
-        /// Context over the SQLite file; an empty password opens the file without encryption.
+        /// Context over the SQLite file; an empty password opens the file without encryption. The file may have
+        /// been replaced since the last context on it (downloads, copies), so the initializer checks it each time.
         /// </summary>
         public RefDataContext(string fileName, string password, bool contextOwnsConnection)
             : base(CreateConnection(fileName, password), contextOwnsConnection)
         {
+            Database.Initialize(true);
         }
 
         private static DbConnection CreateConnection(string fileName, string password)
