@@ -186,14 +186,14 @@ namespace Basics.Customer.Business
                 lstLayoutType.Add(l);
             }
 
-            if (isRow == false)
-            {
-                lstLayoutType.RemoveAt(0);
-            }
-
             if (isStep == false)
             {
                 lstLayoutType.RemoveAt(1);
+            }
+
+            if (isRow == false)
+            {
+                lstLayoutType.RemoveAt(0);
             }
 
             return lstLayoutType.ToList();

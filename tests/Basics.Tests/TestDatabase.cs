@@ -152,14 +152,25 @@ namespace Basics.Tests
                     new Accessory { AccesssoryID = 2, AccesssoryPartnumber = "EL-50", AccesssoryDesignation = "End lug 50", AccessoryTypeReference = "Cable", DesignResponsibleList = "2", PictureURL = "el50.png" },
                     new Accessory { AccesssoryID = 3, AccesssoryPartnumber = "TP-N", AccesssoryDesignation = "Terminal plate", AccessoryTypeReference = "HoleByHole", DesignResponsibleList = "1", PictureURL = "tp.png" },
                     new Accessory { AccesssoryID = 4, AccesssoryPartnumber = "LUG-1", AccesssoryDesignation = "Lug", AccessoryTypeReference = "LUG", DesignResponsibleList = "1", PictureURL = "lug.png" },
-                    new Accessory { AccesssoryID = 5, AccesssoryPartnumber = "IC-1", AccesssoryDesignation = "IntelliConnect", AccessoryTypeReference = "IntelliConnect", DesignResponsibleList = "1" }
+                    new Accessory { AccesssoryID = 5, AccesssoryPartnumber = "IC-1", AccesssoryDesignation = "IntelliConnect", AccessoryTypeReference = "IntelliConnect", DesignResponsibleList = "1" },
+                    new Accessory { AccesssoryID = 6, AccesssoryPartnumber = "TPC-2", AccesssoryDesignation = "Cover kit", AccessoryTypeReference = "CoverKit", DesignResponsibleList = "1", PictureURL = "kit.png" },
+                    new Accessory { AccesssoryID = 7, AccesssoryPartnumber = "TP-N", AccesssoryDesignation = "String plate", AccessoryTypeReference = "STRING", DesignResponsibleList = "1", PictureURL = "sp.png" },
+                    new Accessory { AccesssoryID = 8, AccesssoryPartnumber = "TPC-2", AccesssoryDesignation = "String cover kit", AccessoryTypeReference = "TPCOVERKIT", DesignResponsibleList = "1", PictureURL = "skit.png" },
+                    new Accessory { AccesssoryID = 9, AccesssoryPartnumber = "FC-1", AccesssoryDesignation = "Flexible 500", AccessoryTypeReference = "FlexibleCable", DesignResponsibleList = "1", PictureURL = "fc1.png" },
+                    new Accessory { AccesssoryID = 10, AccesssoryPartnumber = "FC-2", AccesssoryDesignation = "Flexible 800", AccessoryTypeReference = "FlexibleCable", DesignResponsibleList = "1", PictureURL = "fc2.png" },
+                    new Accessory { AccesssoryID = 11, AccesssoryPartnumber = "FC-3", AccesssoryDesignation = "Flexible end", AccessoryTypeReference = "FlexibleCable", DesignResponsibleList = "1", PictureURL = "fc3.png" }
                 });
+                repo.Create(new TerminalPlateCoverKit { TerminalPlateCoverKitPN = "TPC-2", TerminalsNumber = 2, HoleDiameter = 10, NbrOfEndLug = 2, EndLugArea = 35, TerminalThread = "M10" });
                 repo.AddRange(new List<BLCModelParameter>
                 {
                     new BLCModelParameter { Partnumber = "EL-25", ModelComponent = "Cable", Thread = "M10", Area = 25, Lenght = 300, EndLugType = "Straight" },
                     new BLCModelParameter { Partnumber = "EL-50", ModelComponent = "Cable", Thread = "M10", Area = 50, Lenght = 300, EndLugType = "Straight" },
                     new BLCModelParameter { Partnumber = "EL-16", ModelComponent = "Cable", Thread = "M10", Area = 16, Lenght = 300, EndLugType = "Straight" },
-                    new BLCModelParameter { Partnumber = "LUG-1", ModelComponent = "LUG", Thread = "M10", Area = 35, Lenght = 250 }
+                    new BLCModelParameter { Partnumber = "LUG-1", ModelComponent = "LUG", Thread = "M10", Area = 35, Lenght = 250 },
+                    new BLCModelParameter { Partnumber = "STR-1", ModelComponent = "String", Thread = "M10", Area = 50 },
+                    new BLCModelParameter { Partnumber = "FC-1", ModelComponent = "FlexibleCable", Thread = "M10", Area = 25, Lenght = 500, EndLugType = "Straight" },
+                    new BLCModelParameter { Partnumber = "FC-2", ModelComponent = "FlexibleCable", Thread = "M10", Area = 25, Lenght = 800, EndLugType = "Straight" },
+                    new BLCModelParameter { Partnumber = "FC-3", ModelComponent = "FlexibleCable", Thread = "M10", Area = 35, Lenght = 800, EndLugType = "End" }
                 });
                 repo.AddRange(new List<TerminalPlate>
                 {
