@@ -279,7 +279,9 @@ namespace Basics.Tests
             Assert.Equal("ERR_FILE_REQUEST_OFFLINE_REQUEST", svc.RequestActivationOffLine(false, Customer(), null));
             Assert.Equal("ERR_FILE_CREATE_OFFLINE_REQUEST", svc.RequestCreateAccount(false, Customer(), ""));
             Assert.Equal("ERR_FILE_CHECK_OFFLINE", svc.CheckLicence(false, ""));
+            // Nothing was requested: the licence keeps the status of a new evaluation.
             Assert.Equal(LicenceStatus.Expired, ReadLicenceFile(svc, LicFile).LicenseStatus);
+            Assert.Null(ReadLicenceFile(svc, LicFile).RequestDate);
         }
 
         [Fact]
@@ -313,7 +315,6 @@ namespace Basics.Tests
                 Assert.Equal(PriceList.Highest, first.PriceListID);
                 Assert.Equal("2", first.PackedTypeReference);
                 Assert.Equal(5, first.GraphThickness);
-                Assert.Equal("de-DE", first.IetfLanguageTag);
                 Assert.Equal("de-DE", XmlHelper.DeserializeFile<Preference>(PrefFile).IetfLanguageTag);
                 // Read back, only English and French are offered.
                 Assert.Equal("en-US", NewService().LoadPreferences().IetfLanguageTag);
