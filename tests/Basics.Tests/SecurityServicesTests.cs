@@ -46,7 +46,9 @@ namespace Basics.Tests
 
         private static void CleanUp()
         {
-            foreach (var folder in new[] { LicFolder, PrefFolder })
+            // The code also spells the folder "Basics"; when both spellings exist, Mono writes the preference file there.
+            string otherSpelling = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Basics";
+            foreach (var folder in new[] { LicFolder, PrefFolder, otherSpelling })
             {
                 if (!Directory.Exists(folder)) continue;
                 // The file and the dated copies the code keeps of a file it could not read.
