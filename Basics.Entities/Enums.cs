@@ -28,7 +28,7 @@ namespace Basics.Entities
 
     public enum ModuleBasicsEnum { IEEE, Tco }
 
-    public enum PriceList { Lowest = 1, Highest = 2 }
+    public enum PriceList { None = 0, Lowest = 1, Highest = 2 }
 
     [Flags]
     public enum PriceTarget { None = 0, Accessory = 1, EquippedElements = 2, Stant = 4 }

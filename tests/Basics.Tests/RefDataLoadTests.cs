@@ -103,7 +103,9 @@ namespace Basics.Tests
         public void FillUserRefDataMergesTheUserMotorModels()
         {
             var rc = Load();
-            Directory.CreateDirectory(Path.GetDirectoryName(UserMotorModelsFile));
+            string folder = Path.GetDirectoryName(UserMotorModelsFile);
+            bool newFolder = !Directory.Exists(folder);
+            Directory.CreateDirectory(folder);
             XmlHelper.SerializeToFile(new List<MotorModel>
             {
                 new MotorModel { StartingManufacturerReference = "VOLVO", StartingModelReference = "D13", Displacement = "13", DisplacementUnit = "0" },
@@ -115,7 +117,9 @@ namespace Basics.Tests
             }
             finally
             {
+                // Under Mono a second spelling of the settings folder would hide the first one's files.
                 File.Delete(UserMotorModelsFile);
+                if (newFolder) Directory.Delete(folder);
             }
 
             Assert.Equal(2, rc.LstUserMotorModels.Count);
