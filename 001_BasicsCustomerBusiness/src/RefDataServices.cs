@@ -252,9 +252,9 @@ namespace Basics.Customer.Business
                 var tmpDatabasePath = DatabasePath.Replace(".sqlite", ".sqlite.tmp");
                 using (var repo = new MainDataRepository(tmpDatabasePath, DatabasePassword))
                 {
-                    if (File.Exists(DatabasePath))
+                    if (File.Exists(tmpDatabasePath))
                     {
-                        FileInfo dbFile = new FileInfo(this.DatabasePath);
+                        FileInfo dbFile = new FileInfo(tmpDatabasePath);
                         if (dbFile.Length < 5000000)
                         {
                             return false;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
+using System.Data.SQLite;
 using System.Linq;
 using Arcade.Net;
 using Arcade.Tools;
@@ -162,11 +163,11 @@ namespace Basics.Customer.Business
             }
         }
 
-        private bool CheckDatabase(string fileName)
+        private bool CheckDatabase(string fileName, string password)
         {
             try
             {
-                using (var repo = new MainDataRepository(fileName, "<DATABASE_PASSWORD>"))
+                using (var repo = new MainDataRepository(fileName, password))
                 {
                     if (repo.All<BrandInfo>().FirstOrDefault() == null)
                         return false;
@@ -239,7 +240,7 @@ namespace Basics.Customer.Business
 
                 string locFile = Path.Combine(localPath, workingFile);
                 string connStr = connectionString.Replace(targetFile2, workingFile);
-                if (!CheckDatabase(locFile))
+                if (!CheckDatabase(locFile, new SQLiteConnectionStringBuilder(connStr).Password))
                 {
                     File.Delete(locFile);
                 }

@@ -11,9 +11,9 @@ namespace Basics.Tests
     {
         private static string Tmp => TestDatabase.Path + ".tmp";
 
-        private static void CreateTmp(string brandName)
+        private static void CreateTmp(string brandName, bool large = true)
         {
-            TestDatabase.Fill(Tmp, false, "Basics");
+            TestDatabase.Fill(Tmp, large, "Basics");
             using (var repo = new MainDataRepository(Tmp, string.Empty))
             {
                 var brand = repo.Find<BrandInfo>("Basics");
@@ -45,7 +45,7 @@ namespace Basics.Tests
         [Fact]
         public void LoadBrandInfoAppliesANewerDatabaseFirst()
         {
-            var services = TestDatabase.Create(large: true);
+            var services = TestDatabase.Create();
             CreateTmp("Downloaded");
 
             Assert.Equal("Downloaded", services.LoadBrandInfo().BrandName);
@@ -83,9 +83,9 @@ namespace Basics.Tests
         }
 
         [Fact]
-        public void CheckTmpDatabaseNeedsABrandRowAndALargeCurrentDatabase()
+        public void CheckTmpDatabaseNeedsALargeDownloadWithABrandRow()
         {
-            var services = TestDatabase.Create(large: true);
+            var services = TestDatabase.Create();
             CreateTmp("Downloaded");
             Assert.True(services.CheckTmpDatabase());
 
@@ -95,8 +95,8 @@ namespace Basics.Tests
             }
             Assert.False(services.CheckTmpDatabase());
 
-            TestDatabase.Create();
-            CreateTmp("Downloaded");
+            TestDatabase.Create(large: true);
+            CreateTmp("Downloaded", false);
             Assert.False(services.CheckTmpDatabase());
         }
 
@@ -104,7 +104,7 @@ namespace Basics.Tests
         public void CopyDatabaseReplacesTheDatabaseWithTheDownload()
         {
             var services = TestDatabase.Create();
-            CreateTmp("Downloaded");
+            CreateTmp("Downloaded", false);
 
             services.CopyDatabase();
 
