@@ -13,11 +13,9 @@ namespace Basics.Customer.DataAccess.RefData
     /// </summary>
     public class RefDataInitializer : IDatabaseInitializer<RefDataContext>
     {
-        private readonly DbModelBuilder _modelBuilder;
-
+        /// <summary>The tables come from the compiled model's store metadata, so the builder itself is not kept.</summary>
         public RefDataInitializer(DbModelBuilder modelBuilder)
         {
-            _modelBuilder = modelBuilder;
         }
 
         public void InitializeDatabase(RefDataContext context)
