@@ -85,11 +85,11 @@ namespace Basics.Customer.DataAccess.RefData
             var _resetSet = filter != null ? DbSet<T>().Where(filter).AsQueryable() : DbSet<T>().AsQueryable();
 
             total = _resetSet.Count();
-            _resetSet = skipCount == 0 ? _resetSet.Take(size) : OrderByKey(_resetSet).Skip(skipCount).Take(size);
+            _resetSet = skipCount == 0 ? OrderByKey(_resetSet).Take(size) : OrderByKey(_resetSet).Skip(skipCount).Take(size);
             return _resetSet.AsQueryable().AsNoTracking();
         }
 
-        // LINQ to Entities skips only in a sorted query: pages follow the entity's first key member.
+        // Every page follows the entity's first key member (LINQ to Entities also skips only in a sorted query).
         private IQueryable<T> OrderByKey<T>(IQueryable<T> source) where T : class
         {
             var keyName = ((IObjectContextAdapter)Context).ObjectContext.CreateObjectSet<T>().EntitySet.ElementType.KeyMembers[0].Name;

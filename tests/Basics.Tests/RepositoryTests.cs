@@ -43,9 +43,12 @@ namespace Basics.Tests
                 Assert.Equal(2, total);
                 Assert.Single(firstPage);
 
-                var secondPage = repo.Filter<Country>(null, out total, 1, 2).ToList();
-                Assert.Equal(3, total);
-                Assert.Single(secondPage);
+                // rows written out of key order: every page follows the key, so the pages give each row once
+                repo.Create(new Country { CountryCode = "IT", Name = "Italy" });
+                repo.Create(new Country { CountryCode = "BE", Name = "Belgium" });
+                var pages = Enumerable.Range(0, 3).SelectMany(i => repo.Filter<Country>(null, out total, i, 2).ToList()).ToList();
+                Assert.Equal(5, total);
+                Assert.Equal(new[] { "BE", "DE", "FR", "IT", "UC" }, pages.Select(c => c.CountryCode).ToArray());
             }
         }
 
