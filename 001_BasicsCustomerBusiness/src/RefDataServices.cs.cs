@@ -46,6 +46,7 @@ namespace Basics.Customer.Business
                 {
                     List<ManufacturedFactory> lstMf =
                         refDataContext.LstManufacturedFactories.Where(c => c.StandPartNumber == sl.StandPartNumber).ToList();
+                    sl.ManufacturedFactories = lstMf;
                 }
             }
         }
