@@ -195,8 +195,9 @@ namespace Basics.Customer.Business
 
                     if (filtredblocks.Any())
                     {
-                        elementWithModuleFilterRow.Blocks = filtredblocks;
-                        filtredElements.Add(elementWithModuleFilterRow);
+                        var filtredElement = elementWithModuleFilterRow.Clone<Element>();
+                        filtredElement.Blocks = filtredblocks;
+                        filtredElements.Add(filtredElement);
                         if (cellRange.BrankApplication != null)
                         {
                             HashSet<BrankApplication> brankApplications;

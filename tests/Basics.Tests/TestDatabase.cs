@@ -57,12 +57,14 @@ namespace Basics.Tests
                 {
                     new CellProfileModuleFilterRow { Module = "IEEE", Profile = 7, PartNumber = "BLK-A1" },
                     new CellProfileModuleFilterRow { Module = "Tco", Profile = 7, PartNumber = "BLK-B1" },
+                    new CellProfileModuleFilterRow { Module = "Tco", Profile = 7, PartNumber = "BLK-A2" },
                     new CellProfileModuleFilterRow { Module = "IEEE", Profile = 1, PartNumber = "BLK-B1" }
                 });
-                repo.Create(new BrankApplication { BrankApplicationID = 1 });
+                var application = new BrankApplication { BrankApplicationID = 1 };
+                repo.Create(application);
                 repo.AddRange(new List<CellRange>
                 {
-                    new CellRange { RangePartNumber = "CR-A", RangeCode = "SBH", RangeCodeLink = "sbh", BrandReference = "Basics", Active = true, IsPhotovoltaic = true, KtChargingReference = "KT1", DesignResponsible = 1 },
+                    new CellRange { RangePartNumber = "CR-A", RangeCode = "SBH", RangeCodeLink = "sbh", BrandReference = "Basics", Active = true, IsPhotovoltaic = true, KtChargingReference = "KT1", DesignResponsible = 1, BrankApplication = application },
                     new CellRange { RangePartNumber = "CR-B", RangeCode = "SPH", BrandReference = "Basics", Active = true, KtChargingReference = "KT2", DesignResponsible = 2 },
                     new CellRange { RangePartNumber = "FPB-1", RangeCode = "FPB", BrandReference = "Basics", Active = true },
                     new CellRange { RangePartNumber = "CR-OLD", RangeCode = "OLD", BrandReference = "Basics", Active = false },
