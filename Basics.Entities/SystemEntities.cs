@@ -189,6 +189,8 @@ namespace Basics.Entities
         public DischargeType? DischargeType { get; set; }
         public IEEEChargeMethod? ChargeMethod { get; set; }
         public double? StateOfChargeRate { get; set; }
+        public double? BatteryToppingUp { get; set; }
+        public double? IEEEUPSToppingUpInterval { get; set; }
         public bool Automatic { get; set; }
         public bool TemperatureCompensation { get; set; }
         public List<LoadProfile> LoadProfiles { get; set; }
