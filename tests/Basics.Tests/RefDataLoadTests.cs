@@ -50,9 +50,13 @@ namespace Basics.Tests
             var ieee = rc.LstCellRange2[ModuleBasicsEnum.IEEE].Single();
             Assert.Equal("CR-A", ieee.RangePartNumber);
             Assert.Equal("BLK-A1", ieee.Elements.Single().Blocks.Single().PartNumber);
-            Assert.Equal("CR-B", rc.LstCellRange2[ModuleBasicsEnum.Tco].Single().RangePartNumber);
+            // EL-A1 holds BLK-A1 (IEEE) and BLK-A2 (Tco): each module keeps its own block, the loaded element both
+            var tco = rc.LstCellRange2[ModuleBasicsEnum.Tco];
+            Assert.Equal(new[] { "CR-A", "CR-B" }, tco.Select(c => c.RangePartNumber).ToArray());
+            Assert.Equal("BLK-A2", tco[0].Elements.Single().Blocks.Single().PartNumber);
+            Assert.Equal(new[] { "BLK-A1", "BLK-A2" }, rc.LstElements.Single(e => e.EquippedElementPartNumber == "EL-A1").Blocks.Select(b => b.PartNumber).ToArray());
             Assert.Equal(4, rc.LstCellRangeAll[ModuleBasicsEnum.IEEE].Count);
-            Assert.NotNull(rc.ModuleBrankApplications);
+            Assert.Contains(ieee.BrankApplication, rc.ModuleBrankApplications[ModuleBasicsEnum.Tco]);
         }
 
         [Fact]
@@ -135,10 +139,13 @@ namespace Basics.Tests
         {
             var rc = Load();
             var services = TestDatabase.Services();
+            var length = rc.LstStandModels.SelectMany(s => s.StandModelLength).Single(l => l.StandPartNumber == "ST-3");
+            length.ManufacturedFactories = new List<ManufacturedFactory>();
 
             services.FillManufacturerStandLength(rc);
 
             Assert.All(rc.LstStandModels, s => Assert.True(s.IsManufacturerDataLoaded));
+            Assert.Equal("F2", length.ManufacturedFactories.Single().ManufacturedFactoryReference);
         }
     }
 }

@@ -407,6 +407,12 @@ namespace Basics.Tests
             ieee.Configurations.Add(new ConfigurationIEEE { CellsPrice = 100, Floating = true });
             _services.CalculRatio(ieee, null, "CellsPrice", "Ascending", LicenceType.Full, user);
             Assert.Equal(new[] { 0.8m, 1m }, ieee.Configurations.Select(c => c.Ratio).ToArray());
+
+            // topping-up intervals: a longer one is better
+            ieee.Configurations = new EntityCollection<Configuration> { new ConfigurationIEEE { BatteryToppingUp = 8, Floating = true }, new ConfigurationIEEE { BatteryToppingUp = 10, Floating = true } };
+            _services.CalculRatio(ieee, null, "BatteryToppingUp", "Descending", LicenceType.Full, user);
+            Assert.Equal(new double?[] { 10, 8 }, ieee.Configurations.Select(c => ((ConfigurationIEEE)c).BatteryToppingUp).ToArray());
+            Assert.Equal(new[] { 1m, 1.25m }, ieee.Configurations.Select(c => c.Ratio).ToArray());
         }
 
         [Fact]
