@@ -85,7 +85,7 @@ namespace Basics.Customer.DataAccess.RefData
             var _resetSet = filter != null ? DbSet<T>().Where(filter).AsQueryable() : DbSet<T>().AsQueryable();
 
             total = _resetSet.Count();
-            _resetSet = skipCount == 0 ? OrderByKey(_resetSet).Take(size) : OrderByKey(_resetSet).Skip(skipCount).Take(size);
+            _resetSet = OrderByKey(_resetSet).Skip(skipCount).Take(size);
             return _resetSet.AsQueryable().AsNoTracking();
         }
 
