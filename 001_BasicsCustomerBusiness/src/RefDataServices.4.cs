@@ -95,7 +95,7 @@ namespace Basics.Customer.Business
                 var acc_list = lstAccsessories.Where(c => c.AccesssoryPartnumber == blcModel.Partnumber && (c.DesignResponsibleList != null && c.DesignResponsibleList.Contains(config.CellRange.DesignResponsible.ToString()))).ToList();
                 if (acc_list != null && acc_list.Count > 0)
                 {
-                    if (blcModel.Area != null)
+                    if (blcModel.Lenght != null)
                     {
                         ComboBind cellTerminalConnectExit = new ComboBind();
                         cellTerminalConnectExit.Value = (int)blcModel.Lenght.Value;
@@ -198,10 +198,10 @@ namespace Basics.Customer.Business
             if (refDataContext.LstTerminalConnexionEndLugQuantity == null)
                 refDataContext.LstTerminalConnexionEndLugQuantity = new List<ComboBind>();
 
+            refDataContext.LstTerminalConnexionEndLugQuantity.Clear();
             if (terminal == null)
                 return;
 
-            refDataContext.LstTerminalConnexionEndLugQuantity.Clear();
             foreach (var terminalCover in lstTerminalCoverKit_)
             {
                 if (terminalCover.NbrOfEndLug < terminal.NbrHoles)
@@ -237,7 +237,11 @@ namespace Basics.Customer.Business
 
         private string GetLengthUnit(Preference prefUser)
         {
-            if (prefUser.PrefDimensionUnit == UnitLength.CM || prefUser.PrefDimensionUnit == UnitLength.MM)
+            if (prefUser.PrefDimensionUnit == UnitLength.CM)
+                return " (cm)";
+            if (prefUser.PrefDimensionUnit == UnitLength.Meter)
+                return " (m)";
+            if (prefUser.PrefDimensionUnit == UnitLength.MM)
                 return " (mm)";
             return " (in)";
         }

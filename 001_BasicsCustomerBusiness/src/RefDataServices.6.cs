@@ -24,7 +24,7 @@ namespace Basics.Customer.Business
                 var lstAccessory = lstAccessories.Where(c => c.AccesssoryPartnumber == blcModel.Partnumber && c.DesignResponsibleList != null && c.DesignResponsibleList.Contains(config.CellRange.DesignResponsible.ToString())).ToList();
                 if (lstAccessory != null && lstAccessory.Count != 0)
                 {
-                    if (blcModel.Area.HasValue)
+                    if (blcModel.Lenght.HasValue)
                     {
                         var length = Math.Round(MetricConvertHelper.Instance.ConvertLength((double)blcModel.Lenght.Value, default(UnitLength), prefUser.PrefDimensionUnit), 2);
                         var area = Math.Round(MetricConvertHelper.Instance.ConvertSquare(blcModel.Area.Value, default(UnitSquare), prefUser.PrefSquareMM2Unit), 3);
@@ -130,12 +130,12 @@ namespace Basics.Customer.Business
             {
                 refDataContext.LstStringConnexionEndLugQuantity = new List<ComboBind>();
             }
+            refDataContext.LstStringConnexionEndLugQuantity.Clear();
             if (terminalPlate == null)
             {
                 return;
             }
 
-            refDataContext.LstStringConnexionEndLugQuantity.Clear();
             foreach (var String in lstTerminalPlateCoverKit)
             {
                 if (String.NbrOfEndLug < terminalPlate.NbrHoles)

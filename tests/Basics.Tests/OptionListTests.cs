@@ -101,6 +101,11 @@ namespace Basics.Tests
             var length = _rc.LstTerminalConnexionCableLength.Single();
             Assert.Equal(300, length.Value);
             Assert.Equal("11.81 (in)", length.Text);
+
+            // A parameter row of the same area without a length is skipped; centimetres are labelled as such.
+            var withoutLength = new RefDataContext { LstBLCModelParameters = _rc.LstBLCModelParameters.Append(new BLCModelParameter { Partnumber = "EL-25", ModelComponent = "Cable", Thread = "M10", Area = 25 }).ToList(), LstAccessories = _rc.LstAccessories };
+            _services.GetListCableLength(config, withoutLength, new Preference { PrefDimensionUnit = Arcade.Tools.UnitLength.CM }, 25);
+            Assert.Equal("30 (cm)", withoutLength.LstTerminalConnexionCableLength.Single().Text);
         }
 
         [Fact]
@@ -121,7 +126,7 @@ namespace Basics.Tests
             _services.GetListHoleDiameterQuantity(config, _rc, _english, 10);
             Assert.Equal(2, _rc.LstTerminalConnexionEndLugQuantity.Single().Value);
             _services.GetListHoleDiameterQuantity(config, _rc, _english, 99);
-            Assert.Single(_rc.LstTerminalConnexionEndLugQuantity);
+            Assert.Empty(_rc.LstTerminalConnexionEndLugQuantity);
         }
 
         [Fact]
@@ -162,6 +167,9 @@ namespace Basics.Tests
 
             _services.GetStringListCableLength(config, _rc, _english, 35);
             Assert.Equal("250 (mm)", _rc.LstStringConnexionCableLength.Single().Text);
+            var withoutLength = new RefDataContext { LstBLCModelParameters = _rc.LstBLCModelParameters.Append(new BLCModelParameter { Partnumber = "LUG-1", ModelComponent = "LUG", Thread = "M10", Area = 35 }).ToList(), LstAccessories = _rc.LstAccessories };
+            _services.GetStringListCableLength(config, withoutLength, new Preference { PrefDimensionUnit = Arcade.Tools.UnitLength.Meter }, 35);
+            Assert.Equal("0.25 (m)", withoutLength.LstStringConnexionCableLength.Single().Text);
 
             _services.GetStringListHoleDiameter(config, _rc, _english);
             Assert.Equal("TP-N, TP-P - String plate", _rc.LstStringConnexionHoleDiameter.Single().Designation);
@@ -171,6 +179,8 @@ namespace Basics.Tests
 
             _services.GetStringListHoleDiameterQuantity(config, _rc, _english, 10);
             Assert.Equal(2, _rc.LstStringConnexionEndLugQuantity.Single().Value);
+            _services.GetStringListHoleDiameterQuantity(config, _rc, _english, 99);
+            Assert.Empty(_rc.LstStringConnexionEndLugQuantity);
         }
 
         [Fact]
