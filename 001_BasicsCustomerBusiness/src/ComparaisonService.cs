@@ -49,7 +49,7 @@ namespace Basics.Customer.Business
         public void SetFullyChargeFloating(PerformanceCurveModule performanceCurveModule, bool hasFloating,
             bool hasFullyCharged)
         {
-            if (performanceCurveModule.CellRange == null)
+            if (performanceCurveModule.CellRange == null || !hasFloating && !hasFullyCharged)
             {
                 performanceCurveModule.IsFloatingEnabled = false;
                 performanceCurveModule.IsFloating = false;

@@ -514,6 +514,8 @@ namespace Basics.Tests
             Assert.True(!module.IsFloatingEnabled && module.IsFloating && !module.IsFullyCharged);
             comparison.SetFullyChargeFloating(module, false, true);
             Assert.True(!module.IsFloatingEnabled && !module.IsFloating && module.IsFullyCharged);
+            comparison.SetFullyChargeFloating(module, false, false);
+            Assert.False(module.IsFloatingEnabled || module.IsFloating || module.IsFullyCharged);
             module.CellRange = null;
             comparison.SetFullyChargeFloating(module, true, true);
             Assert.False(module.IsFloatingEnabled || module.IsFloating || module.IsFullyCharged);
