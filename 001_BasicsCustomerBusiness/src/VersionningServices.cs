@@ -68,7 +68,7 @@ namespace Basics.Customer.Business
                 }
 
                 //Query read only webservice for new versions
-                var versionProxy = new VersionServicesClient();
+                using var versionProxy = new VersionServicesClient();
                 var absoluteUrl = versionProxy.Endpoint.Address.Uri.AbsoluteUri;
                 string locBrand = _brand.ToString();
                 absoluteUrl = absoluteUrl.Remove(absoluteUrl.LastIndexOf("/"));
@@ -136,7 +136,7 @@ namespace Basics.Customer.Business
                 }
 
                 //Query read only webservice for new versions
-                var versionProxy = new VersionServicesClient();
+                using var versionProxy = new VersionServicesClient();
                 var absoluteUrl = versionProxy.Endpoint.Address.Uri.AbsoluteUri;
                 absoluteUrl = absoluteUrl.Remove(absoluteUrl.LastIndexOf("/"));
 
@@ -153,7 +153,7 @@ namespace Basics.Customer.Business
                     File.SetCreationTimeUtc(DownloadedFilePath, locCeDBGenerationDateServer);
 
                 _log.Debug("End   : DownloadDatabase");
-                return true;
+                return DownloadedFilePath != null;
             }
             catch (Exception e)
             {
@@ -243,6 +243,7 @@ namespace Basics.Customer.Business
                 if (!CheckDatabase(locFile, new SQLiteConnectionStringBuilder(connStr).Password))
                 {
                     File.Delete(locFile);
+                    locFile = null;
                 }
                 else
                 {

@@ -257,6 +257,15 @@ namespace Basics.Tests
             Assert.Contains(HttpHelper.DOWNLOADING, messages);
             versions.UpdateBLCStatusChange();
             Assert.Equal(VersionningServices.NOTIF_BLCDOWNLOADED, messages.Last());
+
+            // A served copy without its brand row is deleted, and the download reports it.
+            using (var repo = new MainDataRepository(_server.DataFile("RefData-Basics.sqlite"), string.Empty))
+            {
+                repo.Delete<BrandInfo>(b => true);
+            }
+            Assert.False(versions.DownloadDatabase(services));
+            Assert.Null(versions.DownloadedFilePath);
+            Assert.False(File.Exists(services.DatabasePath + ".tmp"));
         }
 
         [Fact]
