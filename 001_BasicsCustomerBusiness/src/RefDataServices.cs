@@ -287,6 +287,10 @@ namespace Basics.Customer.Business
             {
                 using (var connection = new SQLiteConnection("Data Source=" + DatabasePath))
                 {
+                    if (!string.IsNullOrEmpty(DatabasePassword))
+                    {
+                        connection.SetPassword(DatabasePassword);
+                    }
                     connection.Open();
 
                     using (var command = new SQLiteCommand(connection))
@@ -320,6 +324,10 @@ namespace Basics.Customer.Business
             {
                 using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + databasePath + ";"))
                 {
+                    if (!string.IsNullOrEmpty(DatabasePassword))
+                    {
+                        connection.SetPassword(DatabasePassword);
+                    }
                     connection.Open();
 
                     using (SQLiteCommand command = new SQLiteCommand(connection))
@@ -334,6 +342,7 @@ namespace Basics.Customer.Business
             catch (Exception ex)
             {
                 _log.Error("An error occurred during VACUUM: " + ex.Message);
+                throw;
             }
         }
         #endregion
