@@ -120,7 +120,7 @@ namespace Basics.Customer.Business
 
                     if (_currentCache[_urlCache] == null)
                     {
-                        _currentCache[_urlCache] = jsonReturn;
+                        _currentCache[_urlCache] = reportsAndDoc;
                     }
 
                     List<LinkDocument> LinkDocumentsDocReport = JsonConvert.DeserializeObject<List<LinkDocument>>(reportsAndDoc);

@@ -27,7 +27,7 @@ namespace Basics.Customer.Business
             //Allow to know if there are cables in Straight or End + Straight
             var endLugType = "Straight";
 
-            BLCModelParameter param = refDataContext.LstBLCModelParameters.FirstOrDefault(c => c.ModelComponent == TerminalConnectionType.FlexibleCable.ToString() && c.Partnumber == config.WorkingConnector.CableConnectorInsOutsFloor || c.Partnumber == config.WorkingConnector.CableConnectorBetweenTiers);
+            BLCModelParameter param = refDataContext.LstBLCModelParameters.FirstOrDefault(c => c.ModelComponent == TerminalConnectionType.FlexibleCable.ToString() && (c.Partnumber == config.WorkingConnector.CableConnectorInsOutsFloor || c.Partnumber == config.WorkingConnector.CableConnectorBetweenTiers));
 
             if (param != null)
             {
@@ -119,7 +119,7 @@ namespace Basics.Customer.Business
 
             //Allow to know if there are cables in Straight or End + Straight
             var endLugType = "Straight";
-            BLCModelParameter param = refDataContext.LstBLCModelParameters.FirstOrDefault(c => c.ModelComponent == TerminalConnectionType.FlexibleCable.ToString() && c.Partnumber == config.WorkingConnector?.CableConnectorInsOutsFloor || c.Partnumber == config.WorkingConnector?.CableConnectorBetweenTiers);
+            BLCModelParameter param = refDataContext.LstBLCModelParameters.FirstOrDefault(c => c.ModelComponent == TerminalConnectionType.FlexibleCable.ToString() && (c.Partnumber == config.WorkingConnector?.CableConnectorInsOutsFloor || c.Partnumber == config.WorkingConnector?.CableConnectorBetweenTiers));
             if (param != null)
             {
                 endLugType = param.EndLugType;

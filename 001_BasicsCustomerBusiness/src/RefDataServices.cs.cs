@@ -536,6 +536,7 @@ namespace Basics.Customer.Business
 
                         string context = repository.GetValidationErrors<StandAloneTrace>();
                         _log.Debug($"Error  : SaveTraceData - Context{context}");
+                        return false;
                     }
 
                 }
@@ -632,6 +633,7 @@ namespace Basics.Customer.Business
 
                         string context = repository.GetValidationErrors<StandAloneTrace>();
                         _log.Debug($"Error  : SaveTraceData - Context{context}");
+                        return false;
                     }
 
                 }

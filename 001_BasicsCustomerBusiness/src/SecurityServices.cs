@@ -1253,7 +1253,7 @@ namespace Basics.Customer.Business
             ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.Expect100Continue = true;
                         
-            SecurityServiceClient sc = new SecurityServiceClient();
+            using SecurityServiceClient sc = new SecurityServiceClient();
             string url = sc.GetUrl(brand);
             return url;
         }

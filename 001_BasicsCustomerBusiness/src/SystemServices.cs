@@ -1512,7 +1512,7 @@ namespace Basics.Customer.Business
             // decimal in the current culture.
             if ((sortDirection == "Descending" && isAscending) || (sortDirection == "Ascending" && !isAscending))
             {
-                for (int num2 = lst.Count - 1; num2 > 0; num2--)
+                for (int num2 = lst.Count - 1; num2 >= 0; num2--)
                 {
                     if ((system.SystemType == SystemType.IEEE && (isFloating || lst[num2].Floating)) || system.SystemType != SystemType.IEEE)
                     {
