@@ -315,8 +315,8 @@ namespace Basics.Customer.Business
             {
                
 
-                DataRow[] lstResult = result.Select("Document like '" + docType.Replace("'", "''") + "'");
-                if (lstResult == null || lstResult.Length == 0)
+                DataRow[] docTypeRows = result.Select("Document like '" + docType.Replace("'", "''") + "'");
+                if (docTypeRows == null || docTypeRows.Length == 0)
                 {
                     row = result.NewRow();
                     row["Document"] = docType;
@@ -329,15 +329,15 @@ namespace Basics.Customer.Business
                 }
                 else
                 {
-                    row = lstResult[0];
+                    row = docTypeRows[0];
                 }
                 List<string> listDocumentTypeTitle = LinkDocuments.Where(c => c.DocumentType == docType).Select(link => link.Title).Distinct().ToList();
                 listDocumentTypeTitle.Sort();
 
                 foreach (string docTypeTitle in listDocumentTypeTitle)
                 {
-                    DataRow[] lstResult2 = result.Select("Document like '" + indent + docTypeTitle.Replace("'", "''") + "'");
-                    if (lstResult2 == null || lstResult2.Length == 0)
+                    DataRow[] titleRows = result.Select("Document like '" + indent + docTypeTitle.Replace("'", "''") + "'");
+                    if (titleRows == null || titleRows.Length == 0)
                     {
                         row = result.NewRow();
                         row["Document"] = indent + docTypeTitle;
@@ -348,7 +348,7 @@ namespace Basics.Customer.Business
                     }
                     else
                     {
-                        row = lstResult2[0];
+                        row = titleRows[0];
                     }
 
                     List<LinkDocument> linkDocumentLanguage = LinkDocuments.Where(c => c.DocumentType == docType && (c.Title == docTypeTitle) ).ToList();

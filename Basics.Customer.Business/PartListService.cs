@@ -330,7 +330,7 @@ namespace Basics.Customer.Business
         }
         public string Ord_Ur01(Project project, PartList orderPartList)
         {
-            string ordur01 = string.Empty;
+            string orderNumber = string.Empty;
             string project_ref = project.ProjectReference;
             try
             {
@@ -351,13 +351,13 @@ namespace Basics.Customer.Business
                 string year = System.DateTime.Now.Year.ToString();
                 if (project_ref.Length > 4)
                 {
-                    ordur01 = year.Substring(year.Length - 2, 2) + month + day + orderPartList.OrderPartListID.ToString().PadLeft(2, '0');
+                    orderNumber = year.Substring(year.Length - 2, 2) + month + day + orderPartList.OrderPartListID.ToString().PadLeft(2, '0');
                 }
                 else
                 {
-                    ordur01 = year.Substring(year.Length - 2, 2) + month + day + orderPartList.OrderPartListID.ToString().PadLeft(2, '0');
+                    orderNumber = year.Substring(year.Length - 2, 2) + month + day + orderPartList.OrderPartListID.ToString().PadLeft(2, '0');
                 }
-                return ordur01;
+                return orderNumber;
             }
             catch (Exception ex)
             {

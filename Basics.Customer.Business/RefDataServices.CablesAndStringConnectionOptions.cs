@@ -45,18 +45,18 @@ namespace Basics.Customer.Business
                 var accessory = listAccessories.Where(c => c.AccesssoryPartnumber == blcModel.Partnumber && c.DesignResponsibleList != null && c.DesignResponsibleList.Contains(config.CellRange.DesignResponsible.ToString())).ToList();
                 if (accessory != null && accessory.Count > 0)
                 {
-                    ComboBind result1;
+                    ComboBind cableOption;
                     if (blcModel.Lenght.HasValue)
                     {
-                        result1 = new ComboBind();
-                        result1.Value = (int)blcModel.Lenght.Value;
-                        var length2 = Math.Round(MetricConvertHelper.Instance.ConvertLength(blcModel.Lenght.Value, UnitLength.Millimeter, prefUser.PrefDimensionUnit), 2);
-                        var area1 = Math.Round(MetricConvertHelper.Instance.ConvertSquare(blcModel.Area.Value, UnitSquare.SquareMillimeter, prefUser.PrefSquareMM2Unit), 3);
-                        result1.Text = length2.ToString() + GetLengthUnit(prefUser);
-                        result1.Data = accessory.First().PictureURL;
-                        result1.PartNumber = blcModel.Partnumber;
-                        result1.Designation = string.Format("{0} : {1} L={2} A={3} ", CableSuffix, blcModel.Partnumber, (length2.ToString() + GetLengthUnit(prefUser)), (area1.ToString() + GetSurfaceUnit(prefUser)));
-                        result.Add(result1);
+                        cableOption = new ComboBind();
+                        cableOption.Value = (int)blcModel.Lenght.Value;
+                        var displayLength = Math.Round(MetricConvertHelper.Instance.ConvertLength(blcModel.Lenght.Value, UnitLength.Millimeter, prefUser.PrefDimensionUnit), 2);
+                        var displayArea = Math.Round(MetricConvertHelper.Instance.ConvertSquare(blcModel.Area.Value, UnitSquare.SquareMillimeter, prefUser.PrefSquareMM2Unit), 3);
+                        cableOption.Text = displayLength.ToString() + GetLengthUnit(prefUser);
+                        cableOption.Data = accessory.First().PictureURL;
+                        cableOption.PartNumber = blcModel.Partnumber;
+                        cableOption.Designation = string.Format("{0} : {1} L={2} A={3} ", CableSuffix, blcModel.Partnumber, (displayLength.ToString() + GetLengthUnit(prefUser)), (displayArea.ToString() + GetSurfaceUnit(prefUser)));
+                        result.Add(cableOption);
                     }
                 }
             }
@@ -85,18 +85,18 @@ namespace Basics.Customer.Business
                 var accessory = listAccessories.Where(c => c.AccesssoryPartnumber == blcModel.Partnumber && c.DesignResponsibleList != null && c.DesignResponsibleList.Contains(config.CellRange.DesignResponsible.ToString())).ToList();
                 if (accessory != null && accessory.Count > 0)
                 {
-                    ComboBind result1;
+                    ComboBind cableOption;
                     if (blcModel.Lenght.HasValue)
                     {
-                        result1 = new ComboBind();
-                        result1.Value = (int)blcModel.Lenght.Value;
-                        var length2 = Math.Round(MetricConvertHelper.Instance.ConvertLength(blcModel.Lenght.Value, UnitLength.Millimeter, prefUser.PrefDimensionUnit), 2);
-                        var area1 = Math.Round(MetricConvertHelper.Instance.ConvertSquare(blcModel.Area.Value, UnitSquare.SquareMillimeter, prefUser.PrefSquareMM2Unit), 3);
-                        result1.Text = length2.ToString() + GetLengthUnit(prefUser);
-                        result1.Data = accessory.First().PictureURL;
-                        result1.PartNumber = blcModel.Partnumber;
-                        result1.Designation = string.Format("{0} : {1} L={2} A={3} ", CableSuffix, blcModel.Partnumber, (length2.ToString() + GetLengthUnit(prefUser)), (area1.ToString() + GetSurfaceUnit(prefUser)));
-                        result.Add(result1);
+                        cableOption = new ComboBind();
+                        cableOption.Value = (int)blcModel.Lenght.Value;
+                        var displayLength = Math.Round(MetricConvertHelper.Instance.ConvertLength(blcModel.Lenght.Value, UnitLength.Millimeter, prefUser.PrefDimensionUnit), 2);
+                        var displayArea = Math.Round(MetricConvertHelper.Instance.ConvertSquare(blcModel.Area.Value, UnitSquare.SquareMillimeter, prefUser.PrefSquareMM2Unit), 3);
+                        cableOption.Text = displayLength.ToString() + GetLengthUnit(prefUser);
+                        cableOption.Data = accessory.First().PictureURL;
+                        cableOption.PartNumber = blcModel.Partnumber;
+                        cableOption.Designation = string.Format("{0} : {1} L={2} A={3} ", CableSuffix, blcModel.Partnumber, (displayLength.ToString() + GetLengthUnit(prefUser)), (displayArea.ToString() + GetSurfaceUnit(prefUser)));
+                        result.Add(cableOption);
                     }
                 }
             }
@@ -134,22 +134,22 @@ namespace Basics.Customer.Business
             var listAccessories = refDataContext.LstAccessories.Where(c => c.AccessoryTypeReference == TerminalConnectionType.FlexibleCable.ToString()).ToList();
             foreach (var blcModel in lstParameterBase)
             {
-                ComboBind result1;
+                ComboBind cableOption;
                 var accessory = listAccessories.Where(c => c.AccesssoryPartnumber == blcModel.Partnumber && c.DesignResponsibleList != null && c.DesignResponsibleList.Contains(config.CellRange.DesignResponsible.ToString())).ToList();
                 if (accessory != null && accessory.Count > 0)
                 {
                     if (blcModel.Area.HasValue)
                     {
-                        result1 = new ComboBind();
-                        result1.Value = (int)blcModel.Area.Value;
+                        cableOption = new ComboBind();
+                        cableOption.Value = (int)blcModel.Area.Value;
                         var area = Math.Round(MetricConvertHelper.Instance.ConvertSquare(blcModel.Area.Value, UnitSquare.SquareMillimeter, prefUser.PrefSquareMM2Unit), 3);
-                        result1.Text = area.ToString() + GetSurfaceUnit(prefUser);
-                        result1.Data = accessory.First().PictureURL;
-                        result1.PartNumber = blcModel.Partnumber;
-                        result1.Designation = blcModel.Partnumber + " : A=" + area.ToString() + GetSurfaceUnit(prefUser) + " : " + blcModel.Thread;
-                        if (!result.Any(c => c.Value == result1.Value))
+                        cableOption.Text = area.ToString() + GetSurfaceUnit(prefUser);
+                        cableOption.Data = accessory.First().PictureURL;
+                        cableOption.PartNumber = blcModel.Partnumber;
+                        cableOption.Designation = blcModel.Partnumber + " : A=" + area.ToString() + GetSurfaceUnit(prefUser) + " : " + blcModel.Thread;
+                        if (!result.Any(c => c.Value == cableOption.Value))
                         {
-                            result.Add(result1);
+                            result.Add(cableOption);
                         }
                     }
                 }

@@ -205,7 +205,7 @@ namespace Basics.Customer.Business
 
             string srvFile = string.Empty;
 
-            string targetFile2;
+            string databaseFileName;
             string url;
 
             if (subject == "DATABASE")
@@ -213,7 +213,7 @@ namespace Basics.Customer.Business
                 dnldFile = string.Format("RefData-{0}.sqlite.part", _brand);
                 workingFile = string.Format("RefData-{0}.sqlite.tmp", _brand);
 
-                targetFile2 = string.Format("RefData-{0}.sqlite", _brand);
+                databaseFileName = string.Format("RefData-{0}.sqlite", _brand);
                 try
                 {
                     OnStatusChange(NOTIF_NEWCEDATABASEAVAILABLE, 0);
@@ -239,7 +239,7 @@ namespace Basics.Customer.Business
                 }
 
                 string locFile = Path.Combine(localPath, workingFile);
-                string connStr = connectionString.Replace(targetFile2, workingFile);
+                string connStr = connectionString.Replace(databaseFileName, workingFile);
                 if (!CheckDatabase(locFile, new SQLiteConnectionStringBuilder(connStr).Password))
                 {
                     File.Delete(locFile);
@@ -256,7 +256,7 @@ namespace Basics.Customer.Business
             {
                 dnldFile = string.Format("{0}BaSiCsUpdate.zip.part", _brand);
                 workingFile = string.Format("{0}BaSiCsUpdate.zip", _brand);
-                targetFile2 = string.Empty;
+                databaseFileName = string.Empty;
 
                 srvFile = string.Format("{0}BaSiCsSetup.exe", _brand);
 
