@@ -297,7 +297,6 @@ namespace Basics.Customer.Business
             {
                 return;
             }
-            double? nullable;
             // Power was edited: if the power field is disabled the edit is ignored. A value locks
             // and clears the kVA trio, and clearing the power unlocks the trio again.
             if (fromLoadProfilePower)
@@ -306,8 +305,7 @@ namespace Basics.Customer.Business
                 {
                     return;
                 }
-                nullable = profile.LoadProfilePower;
-                if (nullable.HasValue)
+                if (profile.LoadProfilePower.HasValue)
                 {
                     if (profile.IsUpsKVAEfficiencyCosPhiEnabled)
                     {
@@ -332,37 +330,28 @@ namespace Basics.Customer.Business
                 {
                     return;
                 }
-                nullable = profile.KVA;
-                if (nullable.HasValue)
+                if (profile.KVA.HasValue)
                 {
-                    nullable = profile.CosPhi;
-                    if (nullable.HasValue)
+                    if (profile.CosPhi.HasValue)
                     {
-                        nullable = profile.UPSSizingStandardEfficiency;
-                        if (nullable.HasValue)
+                        if (profile.UPSSizingStandardEfficiency.HasValue)
                         {
                             if (profile.IsUpsPowerEnabled)
                             {
                                 profile.IsUpsPowerEnabled = false;
                             }
-                            nullable = profile.UPSSizingStandardEfficiency;
-                            double num = 0.0;
                             // Power is derived only for a non-zero efficiency, since decimal
                             // division by zero throws. Example: 10 kVA, cos phi 0.8 and efficiency
                             // 0.9 give 10 * 0.8 / 0.9 = 8.888..., stored as 8.889.
-                            if (!(nullable.GetValueOrDefault() == num & nullable.HasValue))
+                            if (profile.UPSSizingStandardEfficiency != 0.0)
                             {
-                                LoadProfile loadProfile4 = profile;
-                                double? nullable2 = profile.KVA;
                                 // The product and the quotient are computed in decimal and
                                 // converted back to double only for rounding to three places.
-                                decimal num2 = (decimal)nullable2.GetValueOrDefault();
-                                nullable2 = profile.CosPhi;
-                                decimal num3 = (decimal)nullable2.GetValueOrDefault();
-                                decimal? num4 = num2 * num3;
-                                nullable = profile.UPSSizingStandardEfficiency;
-                                decimal? num5 = (decimal)nullable.GetValueOrDefault();
-                                loadProfile4.LoadProfilePower = (double?)Math.Round((double)(num4 / num5), 3);
+                                decimal kva = (decimal)profile.KVA.GetValueOrDefault();
+                                decimal cosPhi = (decimal)profile.CosPhi.GetValueOrDefault();
+                                decimal activePower = kva * cosPhi;
+                                decimal efficiency = (decimal)profile.UPSSizingStandardEfficiency.GetValueOrDefault();
+                                profile.LoadProfilePower = Math.Round((double)(activePower / efficiency), 3);
                                 return;
                             }
                             // With zero efficiency the power becomes 0. A pasted profile also gets
@@ -378,8 +367,7 @@ namespace Basics.Customer.Business
                         }
                     }
                 }
-                nullable = profile.LoadProfilePower;
-                if (nullable.HasValue)
+                if (profile.LoadProfilePower.HasValue)
                 {
                     profile.LoadProfilePower = null;
                 }
@@ -405,23 +393,23 @@ namespace Basics.Customer.Business
             systemPhoto.MinimumLoadVoltagePc = 11.5;
             systemPhoto.MaximumLoadVoltagePc = 16.2;
             systemPhoto.CriticalMonthDailyDuration = 6;
-            systemPhoto.TemperatureValue = base._refDataContext.LstTemperatures.Where((Temperature t) => t.TemperatureValue == 5).FirstOrDefault();
+            systemPhoto.TemperatureValue = _refDataContext.LstTemperatures.Where((Temperature t) => t.TemperatureValue == 5).FirstOrDefault();
             systemPhoto.CriticalMonthTimeChargingFully = 90;
             systemPhoto.TypicalMonthDailyDuration = 10;
-            systemPhoto.Tem_TemperatureValue = base._refDataContext.LstTemperatures.Where((Temperature t) => t.TemperatureValue == 25).FirstOrDefault();
+            systemPhoto.Tem_TemperatureValue = _refDataContext.LstTemperatures.Where((Temperature t) => t.TemperatureValue == 25).FirstOrDefault();
             systemPhoto.TypicalMonthTimeChargingFullyD = 30;
             // Each month's recharge efficiency is 100 divided by the overcharge factor listed for
             // that month's temperature, rounded to two places; a factor of 1.1 gives 90.91. When
             // no overcharge row matches, the efficiency keeps its previous value.
-            OverCharge overCharge = base._refDataContext.LstOverCharges.FirstOrDefault((OverCharge c) => c.Temp == systemPhoto.Tem_TemperatureValue.TemperatureValue);
-            if (overCharge != null)
+            OverCharge typicalMonthOverCharge = _refDataContext.LstOverCharges.FirstOrDefault((OverCharge c) => c.Temp == systemPhoto.Tem_TemperatureValue.TemperatureValue);
+            if (typicalMonthOverCharge != null)
             {
-                systemPhoto.TypicalMonthBatteryRechargeEfficiency = Math.Round(100.0 / overCharge.KOvrCh, 2);
+                systemPhoto.TypicalMonthBatteryRechargeEfficiency = Math.Round(100.0 / typicalMonthOverCharge.KOvrCh, 2);
             }
-            OverCharge overCharge2 = base._refDataContext.LstOverCharges.FirstOrDefault((OverCharge c) => c.Temp == systemPhoto.TemperatureValue.TemperatureValue);
-            if (overCharge2 != null)
+            OverCharge criticalMonthOverCharge = _refDataContext.LstOverCharges.FirstOrDefault((OverCharge c) => c.Temp == systemPhoto.TemperatureValue.TemperatureValue);
+            if (criticalMonthOverCharge != null)
             {
-                systemPhoto.CriticalMonthBatteryRechargeEfficiency = Math.Round(100.0 / overCharge2.KOvrCh, 2);
+                systemPhoto.CriticalMonthBatteryRechargeEfficiency = Math.Round(100.0 / criticalMonthOverCharge.KOvrCh, 2);
             }
             // Uniform discharge makes new solar load profiles start with no current and with power
             // and daily energy at 0.
@@ -446,7 +434,7 @@ namespace Basics.Customer.Business
             systemPhoto.CellRanges = new EntityCollection<CellRange>();
             // A fresh collection of the photovoltaic cell ranges, so changes to this case's list
             // leave the reference list as it is.
-            systemPhoto.CellRanges = new ObservableCollection<CellRange>((from cr in base._refDataContext.LstCellRangePhoto
+            systemPhoto.CellRanges = new ObservableCollection<CellRange>((from cr in _refDataContext.LstCellRangePhoto
                                                                           select cr).ToList());
             systemPhoto.Automatic = true;
             _log.Debug("End   : intializeSystemIEEE");
@@ -463,10 +451,10 @@ namespace Basics.Customer.Business
         private void intializeSystemStarting(SystemStarting system)
         {
             _log.Debug("Start : IntializeSystemStarting");
-            system.Manufacturer = base._refDataContext.LstManufacturers[0];
-            system.MotorModel = base._refDataContext.LstManufacturers[0].MotorModels[0];
+            system.Manufacturer = _refDataContext.LstManufacturers[0];
+            system.MotorModel = _refDataContext.LstManufacturers[0].MotorModels[0];
             system.StarterMotorEfficiency = 60.0;
-            system.SizingStandard = base._refDataContext.LstSizingStandards[0];
+            system.SizingStandard = _refDataContext.LstSizingStandards[0];
             FillNominalVoltagePcList(system);
             system.With2MetersCables = true;
             SIZ_UR08(system);
@@ -482,7 +470,7 @@ namespace Basics.Customer.Business
         public void FillNominalVoltagePcList(SystemStarting systemStarting)
         {
             systemStarting.NbNominalSystemVoltageList = new List<double>();
-            for (int i = Convert.ToInt32(70.0); (double)i <= 85.0; i++)
+            for (int i = Convert.ToInt32(70.0); i <= 85.0; i++)
             {
                 systemStarting.NbNominalSystemVoltageList.Add(i);
             }
@@ -514,15 +502,15 @@ namespace Basics.Customer.Business
             // is "0".
             if (systemStarting.MotorModel.MotorType == null)
             {
-                systemStarting.MotorType = base._refDataContext.LstMotorTypes.FirstOrDefault((MotorType m) => m.MotorTypeReference == "0");
+                systemStarting.MotorType = _refDataContext.LstMotorTypes.FirstOrDefault((MotorType m) => m.MotorTypeReference == "0");
             }
             else
             {
                 // Otherwise the motor type is matched by reference, so a reference missing from
                 // the list leaves MotorType null.
-                systemStarting.MotorType = base._refDataContext.LstMotorTypes.FirstOrDefault((MotorType m) => m.MotorTypeReference == systemStarting.MotorModel.MotorType.MotorTypeReference);
+                systemStarting.MotorType = _refDataContext.LstMotorTypes.FirstOrDefault((MotorType m) => m.MotorTypeReference == systemStarting.MotorModel.MotorType.MotorTypeReference);
             }
-            systemStarting.DisplacementUnit = base._refDataContext.LstEngineDisplacementUnits.FirstOrDefault((EngineDisplacementUnit edu) => edu.EngineDisplacementUnitReference == systemStarting.MotorModel.DisplacementUnit);
+            systemStarting.DisplacementUnit = _refDataContext.LstEngineDisplacementUnits.FirstOrDefault((EngineDisplacementUnit edu) => edu.EngineDisplacementUnitReference == systemStarting.MotorModel.DisplacementUnit);
             // The model keeps one text value in Displacement. Unit reference "1" sends it to
             // StartingPower and any other unit to Displacement, parsed by getDoubleValue, so
             // unreadable text becomes 0.
@@ -534,11 +522,11 @@ namespace Basics.Customer.Business
             {
                 systemStarting.Displacement = getDoubleValue(systemStarting.MotorModel.Displacement);
             }
-            systemStarting.StarterMotorVoltage = base._refDataContext.LstStarterMotorVoltages.FirstOrDefault((StarterMotorVoltage smv) => smv.StarterMotorVoltageDesignation == systemStarting.MotorModel.Voltage);
+            systemStarting.StarterMotorVoltage = _refDataContext.LstStarterMotorVoltages.FirstOrDefault((StarterMotorVoltage smv) => smv.StarterMotorVoltageDesignation == systemStarting.MotorModel.Voltage);
             // Forced records whether the model supplied a base cranking current that parses as an
             // integer; while it is true, SIZ_UR12 keeps that current instead of estimating one.
             systemStarting.BaseCrankingCurrent = getNullableIntegerValue(systemStarting.MotorModel.BaseCurrent);
-            systemStarting.StarterMotorsNumber = base._refDataContext.LstStarterMotorsNumbers.FirstOrDefault((StarterMotorsNumber smn) => smn.StarterMotorsNumberReference == systemStarting.MotorModel.Number);
+            systemStarting.StarterMotorsNumber = _refDataContext.LstStarterMotorsNumbers.FirstOrDefault((StarterMotorsNumber smn) => smn.StarterMotorsNumberReference == systemStarting.MotorModel.Number);
             if (systemStarting.BaseCrankingCurrent.HasValue)
             {
                 systemStarting.Forced = true;
@@ -622,12 +610,11 @@ namespace Basics.Customer.Business
         public void SIZ_UR11(SystemStarting systemStarting)
         {
             _log.Debug("Start : SIZ_UR11");
-            double num = 0.0;
-            double num2 = (systemStarting.StarterMotorVoltage == null) ? 0.0 : ((double)systemStarting.StarterMotorVoltage.StarterMotorVoltageValue);
-            int value = systemStarting.NumberOfCells.Value;
-            double num3 = systemStarting.NominalSystemVoltagePc ?? 0.0;
-            double num4 = num2 / (double)value * num3 / 100.0;
-            systemStarting.MinimumCellVoltageNoCable = num4;
+            double starterVoltage = (systemStarting.StarterMotorVoltage == null) ? 0.0 : ((double)systemStarting.StarterMotorVoltage.StarterMotorVoltageValue);
+            int cellsNumber = systemStarting.NumberOfCells.Value;
+            double nominalSystemVoltagePc = systemStarting.NominalSystemVoltagePc ?? 0.0;
+            double minimumCellVoltage = starterVoltage / cellsNumber * nominalSystemVoltagePc / 100.0;
+            systemStarting.MinimumCellVoltageNoCable = minimumCellVoltage;
             // DropinCable selects the extra drop: a fixed two-metre value, one computed from a
             // specific cable's length and area, or none at all.
             bool withTwoMetersCable = systemStarting.DropinCable == DropinCable.C2Meters;
@@ -636,19 +623,19 @@ namespace Basics.Customer.Business
                 // The two-metre drop is a fixed voltage for each starter voltage, shared over the
                 // cells. The switch keys on the voltage's string form, so only 12, 24 and 32 add a
                 // drop.
-                switch (num2.ToString())
+                switch (starterVoltage.ToString())
                 {
                     case "12":
-                        num4 += 0.5 / (double)value;
-                        systemStarting.MinimumCellVoltageEdition = 0.5 / (double)value;
+                        minimumCellVoltage += 0.5 / cellsNumber;
+                        systemStarting.MinimumCellVoltageEdition = 0.5 / cellsNumber;
                         break;
                     case "24":
-                        num4 += 0.6 / (double)value;
-                        systemStarting.MinimumCellVoltageEdition = 0.6 / (double)value;
+                        minimumCellVoltage += 0.6 / cellsNumber;
+                        systemStarting.MinimumCellVoltageEdition = 0.6 / cellsNumber;
                         break;
                     case "32":
-                        num4 += 0.78 / (double)value;
-                        systemStarting.MinimumCellVoltageEdition = 0.78 / (double)value;
+                        minimumCellVoltage += 0.78 / cellsNumber;
+                        systemStarting.MinimumCellVoltageEdition = 0.78 / cellsNumber;
                         break;
                 }
                 systemStarting.WithTwoMetersCable = withTwoMetersCable;
@@ -657,19 +644,13 @@ namespace Basics.Customer.Business
             else if (systemStarting.DropinCable == DropinCable.Specific)
             {
                 systemStarting.WithSpecificCable = true;
-                double? cableLength = systemStarting.CableLength;
-                if (cableLength.HasValue)
+                if (systemStarting.CableLength.HasValue)
                 {
-                    cableLength = systemStarting.CableArea;
-                    if (cableLength.HasValue)
+                    if (systemStarting.CableArea.HasValue)
                     {
-                        cableLength = systemStarting.CableLength;
-                        double num5 = 0.0;
-                        if (cableLength.GetValueOrDefault() > num5 & cableLength.HasValue)
+                        if (systemStarting.CableLength > 0.0)
                         {
-                            cableLength = systemStarting.CableArea;
-                            num5 = 0.0;
-                            if (cableLength.GetValueOrDefault() > num5 & cableLength.HasValue)
+                            if (systemStarting.CableArea > 0.0)
                             {
                                 // A specific cable adds BaseCrankingCurrent *
                                 // VoltageDropCoefficient * 1.72E-08 * length / (area * 0.000001),
@@ -678,23 +659,19 @@ namespace Basics.Customer.Business
                                 // 3.44E-08 / 5E-05 = 0.4128; over 20 cells that is 0.0206, added
                                 // as 0.02. Length and area must both be positive, and
                                 // BaseCrankingCurrent must have a value.
-                                double num6 = 1.72E-08;
-                                int? baseCrankingCurrent = systemStarting.BaseCrankingCurrent;
-                                decimal? num7 = (decimal)baseCrankingCurrent.Value * (decimal)systemStarting.VoltageDropCoefficient;
-                                decimal num8 = (decimal)num6;
-                                cableLength = systemStarting.CableLength;
-                                decimal? num9 = num7 * (num8 * (decimal)cableLength.Value);
-                                cableLength = systemStarting.CableArea;
-                                double num10 = (double)(num9 / ((decimal)cableLength.Value * 0.000001m));
-                                num4 += Math.Round(num10 / (double)value, 2);
-                                systemStarting.MinimumDropCellVoltage = Math.Round(num10 / (double)value, 2);
+                                double resistivity = 1.72E-08;
+                                decimal crankingCurrent = (decimal)systemStarting.BaseCrankingCurrent.Value * (decimal)systemStarting.VoltageDropCoefficient;
+                                decimal currentTimesResistivityLength = crankingCurrent * ((decimal)resistivity * (decimal)systemStarting.CableLength.Value);
+                                double cableVoltageDrop = (double)(currentTimesResistivityLength / ((decimal)systemStarting.CableArea.Value * 0.000001m));
+                                minimumCellVoltage += Math.Round(cableVoltageDrop / cellsNumber, 2);
+                                systemStarting.MinimumDropCellVoltage = Math.Round(cableVoltageDrop / cellsNumber, 2);
                             }
                         }
                     }
                 }
             }
             // Rounded to three places after the cable drop, which was already rounded to two.
-            systemStarting.MinimumCellVoltage = Math.Round(num4, 3);
+            systemStarting.MinimumCellVoltage = Math.Round(minimumCellVoltage, 3);
         }
 
         /// <summary>
@@ -707,14 +684,10 @@ namespace Basics.Customer.Business
         {
             _log.Debug("SIZ_UR12");
             string voltageRangeReference = string.Empty;
-            double? displacement = systemStarting.Displacement;
-            double num = 0.0;
             bool canCalculate = false;
-            if (!(displacement.GetValueOrDefault() == num & displacement.HasValue) || systemStarting.DisplacementUnit == null || (!(systemStarting.DisplacementUnit.EngineDisplacementUnitReference == "0") && !(systemStarting.DisplacementUnit.EngineDisplacementUnitReference == "2")))
+            if (systemStarting.Displacement != 0.0 || systemStarting.DisplacementUnit == null || (systemStarting.DisplacementUnit.EngineDisplacementUnitReference != "0" && systemStarting.DisplacementUnit.EngineDisplacementUnitReference != "2"))
             {
-                displacement = systemStarting.StartingPower;
-                num = 0.0;
-                canCalculate = (!(displacement.GetValueOrDefault() == num & displacement.HasValue) || systemStarting.DisplacementUnit == null || !(systemStarting.DisplacementUnit.EngineDisplacementUnitReference == "1")) && (systemStarting.StarterMotorVoltage != null && systemStarting.StarterMotorVoltage.StarterMotorVoltageValue != 0m && systemStarting.DisplacementUnit != null);
+                canCalculate = (systemStarting.StartingPower != 0.0 || systemStarting.DisplacementUnit == null || systemStarting.DisplacementUnit.EngineDisplacementUnitReference != "1") && (systemStarting.StarterMotorVoltage != null && systemStarting.StarterMotorVoltage.StarterMotorVoltageValue != 0m && systemStarting.DisplacementUnit != null);
             }
             if (!canCalculate)
             {
@@ -743,12 +716,9 @@ namespace Basics.Customer.Business
                 // the result is null.
                 if (systemStarting.DisplacementUnit.EngineDisplacementUnitReference == "1")
                 {
-                    displacement = systemStarting.StartingPower;
-                    if (displacement.HasValue)
+                    if (systemStarting.StartingPower.HasValue)
                     {
-                        SystemStarting systemStarting2 = systemStarting;
-                        displacement = systemStarting.StartingPower;
-                        systemStarting2.BaseCrankingCurrent = Convert.ToInt32(Math.Floor(displacement.Value / (double)systemStarting.StarterMotorVoltage.StarterMotorVoltageValue / 0.6 * 1000.0));
+                        systemStarting.BaseCrankingCurrent = Convert.ToInt32(Math.Floor(systemStarting.StartingPower.Value / (double)systemStarting.StarterMotorVoltage.StarterMotorVoltageValue / 0.6 * 1000.0));
                     }
                     else
                     {
@@ -763,24 +733,24 @@ namespace Basics.Customer.Business
                     // without changing the current.
                     if (systemStarting.Displacement.HasValue)
                     {
-                        double num2 = systemStarting.Displacement.Value;
-                        StartingService startingService = new StartingService(_brand, base._refDataContext.LstStartingCoefficients);
+                        double displacement = systemStarting.Displacement.Value;
+                        StartingService startingService = new StartingService(_brand, _refDataContext.LstStartingCoefficients);
                         string engineDisplacementUnitReference = systemStarting.DisplacementUnit.EngineDisplacementUnitReference;
-                        if (!(engineDisplacementUnitReference == "0"))
+                        if (engineDisplacementUnitReference != "0")
                         {
-                            if (!(engineDisplacementUnitReference == "2"))
+                            if (engineDisplacementUnitReference != "2")
                             {
                                 return;
                             }
                         }
                         else
                         {
-                            systemStarting.BaseCrankingCurrent = (int)Math.Round(Math.Exp(Math.Log(num2) * 0.695 + 7.397) / (double)systemStarting.StarterMotorVoltage.StarterMotorVoltageValue);
+                            systemStarting.BaseCrankingCurrent = (int)Math.Round(Math.Exp(Math.Log(displacement) * 0.695 + 7.397) / (double)systemStarting.StarterMotorVoltage.StarterMotorVoltageValue);
                             return;
                         }
                         // Unit 2 first multiplies the displacement by 0.254 cubed, so 100 enters
                         // the formula as 1.6387.
-                        systemStarting.BaseCrankingCurrent = (int)Math.Round(Math.Exp(Math.Log(num2 * Math.Pow(0.254, 3.0)) * 0.695 + 7.397) / (double)systemStarting.StarterMotorVoltage.StarterMotorVoltageValue);
+                        systemStarting.BaseCrankingCurrent = (int)Math.Round(Math.Exp(Math.Log(displacement * Math.Pow(0.254, 3.0)) * 0.695 + 7.397) / (double)systemStarting.StarterMotorVoltage.StarterMotorVoltageValue);
                     }
                     else
                     {
@@ -824,7 +794,7 @@ namespace Basics.Customer.Business
             {
                 if (motorModel.Displacement != null && motorModel.Displacement != "")
                 {
-                    motorModel.BaseCrankingCurrent = (double)Convert.ToInt32(Math.Floor(Convert.ToDouble(motorModel.Displacement) / Convert.ToDouble(designationVoltage) / 0.6 * 1000.0));
+                    motorModel.BaseCrankingCurrent = Convert.ToInt32(Math.Floor(Convert.ToDouble(motorModel.Displacement) / Convert.ToDouble(designationVoltage) / 0.6 * 1000.0));
                 }
                 else
                 {
@@ -833,26 +803,26 @@ namespace Basics.Customer.Business
             }
             else
             {
-                if (!(motorModel.Displacement != null) || !(motorModel.Displacement != ""))
+                if (motorModel.Displacement == null || motorModel.Displacement == "")
                 {
                     return;
                 }
-                double val = Convert.ToDouble(motorModel.Displacement);
-                StartingService startingService = new StartingService(_brand, base._refDataContext.LstStartingCoefficients);
+                double displacement = Convert.ToDouble(motorModel.Displacement);
+                StartingService startingService = new StartingService(_brand, _refDataContext.LstStartingCoefficients);
                 string displacementUnit = motorModel.DisplacementUnit;
-                if (!(displacementUnit == "0"))
+                if (displacementUnit != "0")
                 {
-                    if (!(displacementUnit == "2"))
+                    if (displacementUnit != "2")
                     {
                         return;
                     }
                 }
                 else
                 {
-                    motorModel.BaseCrankingCurrent = (int)Math.Round(startingService.Polynom(voltageRangeReference, val));
+                    motorModel.BaseCrankingCurrent = (int)Math.Round(startingService.Polynom(voltageRangeReference, displacement));
                     return;
                 }
-                motorModel.BaseCrankingCurrent = (int)Math.Round(startingService.Polynom(voltageRangeReference, val * Math.Pow(0.254, 3.0)));
+                motorModel.BaseCrankingCurrent = (int)Math.Round(startingService.Polynom(voltageRangeReference, displacement * Math.Pow(0.254, 3.0)));
             }
         }
 
@@ -886,9 +856,7 @@ namespace Basics.Customer.Business
                                 10,
                                 9
                             };
-                            int? numberOfCells = systemStarting.NumberOfCells;
-                            int num = 0;
-                            if (numberOfCells.GetValueOrDefault() == num & numberOfCells.HasValue)
+                            if (systemStarting.NumberOfCells == 0)
                             {
                                 systemStarting.NumberOfCells = 10;
                             }
@@ -902,9 +870,7 @@ namespace Basics.Customer.Business
                                 19,
                                 18
                             };
-                            int? numberOfCells = systemStarting.NumberOfCells;
-                            int num = 0;
-                            if (numberOfCells.GetValueOrDefault() == num & numberOfCells.HasValue)
+                            if (systemStarting.NumberOfCells == 0)
                             {
                                 systemStarting.NumberOfCells = 20;
                             }
@@ -918,9 +884,7 @@ namespace Basics.Customer.Business
                                 25,
                                 24
                             };
-                            int? numberOfCells = systemStarting.NumberOfCells;
-                            int num = 0;
-                            if (numberOfCells.GetValueOrDefault() == num & numberOfCells.HasValue)
+                            if (systemStarting.NumberOfCells == 0)
                             {
                                 systemStarting.NumberOfCells = 26;
                             }
@@ -962,19 +926,18 @@ namespace Basics.Customer.Business
                 }
                 return;
             }
-            double? displacement = systemStarting.Displacement;
-            if (!displacement.HasValue)
+            if (!systemStarting.Displacement.HasValue)
             {
                 return;
             }
-            double value = systemStarting.Displacement.Value;
+            double displacement = systemStarting.Displacement.Value;
             // The previous unit arrives untyped; anything other than an EngineDisplacementUnit
             // counts as no previous unit, so no conversion takes place.
-            EngineDisplacementUnit obj = oldDisplacementUnitValue as EngineDisplacementUnit;
+            EngineDisplacementUnit oldDisplacementUnit = oldDisplacementUnitValue as EngineDisplacementUnit;
             string oldEditValue = null;
-            if (obj != null)
+            if (oldDisplacementUnit != null)
             {
-                oldEditValue = obj.EngineDisplacementUnitReference;
+                oldEditValue = oldDisplacementUnit.EngineDisplacementUnitReference;
             }
             if (engineDisplacementUnitReference == "0")
             {
@@ -988,7 +951,7 @@ namespace Basics.Customer.Business
                 }
                 else if (oldEditValue == "2")
                 {
-                    systemStarting.Displacement = Math.Round(MetricConvertHelper.Instance.ConvertVolume(value, UnitVolume.CubicInch, UnitVolume.Litre), 2);
+                    systemStarting.Displacement = Math.Round(MetricConvertHelper.Instance.ConvertVolume(displacement, UnitVolume.CubicInch, UnitVolume.Litre), 2);
                 }
             }
             else if (engineDisplacementUnitReference == "2")
@@ -1003,7 +966,7 @@ namespace Basics.Customer.Business
                 }
                 else if (oldEditValue == "0")
                 {
-                    systemStarting.Displacement = Math.Round(MetricConvertHelper.Instance.ConvertVolume(value, UnitVolume.Litre, UnitVolume.CubicInch), 3);
+                    systemStarting.Displacement = Math.Round(MetricConvertHelper.Instance.ConvertVolume(displacement, UnitVolume.Litre, UnitVolume.CubicInch), 3);
                 }
             }
         }
@@ -1033,7 +996,7 @@ namespace Basics.Customer.Business
             {
                 return;
             }
-            if (!double.TryParse(motorModel.Displacement.Replace(".", Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator), out var result))
+            if (!double.TryParse(motorModel.Displacement.Replace(".", Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator), out var displacement))
             {
                 return;
             }
@@ -1041,36 +1004,36 @@ namespace Basics.Customer.Business
             {
                 case "0":
                     {
-                        string val = null;
+                        string oldDisplacementUnit = null;
                         if (oldDisplacementUnitValue != null)
                         {
-                            val = oldDisplacementUnitValue.ToString();
+                            oldDisplacementUnit = oldDisplacementUnitValue.ToString();
                         }
-                        switch (val)
+                        switch (oldDisplacementUnit)
                         {
                             case "1":
                                 motorModel.Displacement = null;
                                 break;
                             case "2":
-                                motorModel.Displacement = Math.Round(MetricConvertHelper.Instance.ConvertVolume(result, UnitVolume.CubicInch, UnitVolume.Litre), 2).ToString();
+                                motorModel.Displacement = Math.Round(MetricConvertHelper.Instance.ConvertVolume(displacement, UnitVolume.CubicInch, UnitVolume.Litre), 2).ToString();
                                 break;
                         }
                         break;
                     }
                 case "2":
                     {
-                        string val = null;
+                        string oldDisplacementUnit = null;
                         if (oldDisplacementUnitValue != null)
                         {
-                            val = oldDisplacementUnitValue.ToString();
+                            oldDisplacementUnit = oldDisplacementUnitValue.ToString();
                         }
-                        switch (val)
+                        switch (oldDisplacementUnit)
                         {
                             case "1":
                                 motorModel.Displacement = null;
                                 break;
                             case "0":
-                                motorModel.Displacement = Math.Round(MetricConvertHelper.Instance.ConvertVolume(result, UnitVolume.Litre, UnitVolume.CubicInch), 3).ToString();
+                                motorModel.Displacement = Math.Round(MetricConvertHelper.Instance.ConvertVolume(displacement, UnitVolume.Litre, UnitVolume.CubicInch), 3).ToString();
                                 break;
                         }
                         break;
@@ -1234,19 +1197,19 @@ namespace Basics.Customer.Business
                 // clearing it keeps the last absolute limit.
                 case "MinimumLoadVoltagePc":
                     {
-                        double? minimumLoadVoltage2 = ((system.PhotovoltaicNominalVoltageValue == null || !system.MinimumLoadVoltagePc.HasValue) ? null : new double?(Math.Round((double)(float.Parse(system.PhotovoltaicNominalVoltageValue) - float.Parse(system.PhotovoltaicNominalVoltageValue) * (float)system.MinimumLoadVoltagePc.Value / 100f), 2)));
+                        double? minimumLoadVoltage = ((system.PhotovoltaicNominalVoltageValue == null || !system.MinimumLoadVoltagePc.HasValue) ? null : new double?(Math.Round((double)(float.Parse(system.PhotovoltaicNominalVoltageValue) - float.Parse(system.PhotovoltaicNominalVoltageValue) * (float)system.MinimumLoadVoltagePc.Value / 100f), 2)));
                         if (system.MinimumLoadVoltagePc.HasValue)
                         {
-                            system.MinimumLoadVoltage = minimumLoadVoltage2;
+                            system.MinimumLoadVoltage = minimumLoadVoltage;
                         }
                         break;
                     }
                 case "MaximumLoadVoltagePc":
                     {
-                        double? maximumLoadVoltage2 = ((system.PhotovoltaicNominalVoltageValue == null || !system.MaximumLoadVoltagePc.HasValue) ? null : new double?(Math.Round((double)(float.Parse(system.PhotovoltaicNominalVoltageValue) + float.Parse(system.PhotovoltaicNominalVoltageValue) * (float)system.MaximumLoadVoltagePc.Value / 100f), 2)));
+                        double? maximumLoadVoltage = ((system.PhotovoltaicNominalVoltageValue == null || !system.MaximumLoadVoltagePc.HasValue) ? null : new double?(Math.Round((double)(float.Parse(system.PhotovoltaicNominalVoltageValue) + float.Parse(system.PhotovoltaicNominalVoltageValue) * (float)system.MaximumLoadVoltagePc.Value / 100f), 2)));
                         if (system.MaximumLoadVoltagePc.HasValue)
                         {
-                            system.MaximumLoadVoltage = maximumLoadVoltage2;
+                            system.MaximumLoadVoltage = maximumLoadVoltage;
                         }
                         break;
                     }
@@ -1259,15 +1222,11 @@ namespace Basics.Customer.Business
         /// </summary>
         public bool PhotoVoltageControl(SystemPhoto system)
         {
-            double? minimumLoadVoltage = system.MinimumLoadVoltage;
-            if (minimumLoadVoltage.HasValue)
+            if (system.MinimumLoadVoltage.HasValue)
             {
-                double? maximumLoadVoltage = system.MaximumLoadVoltage;
-                if (maximumLoadVoltage.HasValue)
+                if (system.MaximumLoadVoltage.HasValue)
                 {
-                    minimumLoadVoltage = system.MinimumLoadVoltage;
-                    double? num = system.MaximumLoadVoltage;
-                    return minimumLoadVoltage.GetValueOrDefault() < num.GetValueOrDefault() & (minimumLoadVoltage.HasValue & num.HasValue);
+                    return system.MinimumLoadVoltage < system.MaximumLoadVoltage;
                 }
             }
             return true;
@@ -1331,14 +1290,14 @@ namespace Basics.Customer.Business
             }
             else
             {
-                int result2;
-                if (!int.TryParse(val, out result2))
+                int parsedValue;
+                if (!int.TryParse(val, out parsedValue))
                 {
                     result = null;
                 }
                 else
                 {
-                    result = result2;
+                    result = parsedValue;
                 }
             }
             return result;
@@ -1505,21 +1464,21 @@ namespace Basics.Customer.Business
                 case SystemType.PhotovoltaicE:
                     break;
             }
-            decimal num = 0m;
+            decimal bestValue = 0m;
             // When the sort runs opposite to the better direction, the best value lies at the end,
             // so the scan starts there; otherwise it starts at the front. Empty or zero values are
             // skipped. Values are read by reflection, formatted with ToString and reparsed as
             // decimal in the current culture.
             if ((sortDirection == "Descending" && isAscending) || (sortDirection == "Ascending" && !isAscending))
             {
-                for (int num2 = lst.Count - 1; num2 >= 0; num2--)
+                for (int i = lst.Count - 1; i >= 0; i--)
                 {
-                    if ((system.SystemType == SystemType.IEEE && (isFloating || lst[num2].Floating)) || system.SystemType != SystemType.IEEE)
+                    if ((system.SystemType == SystemType.IEEE && (isFloating || lst[i].Floating)) || system.SystemType != SystemType.IEEE)
                     {
-                        string text = GetPropertyValue(lst[num2], propName).ToString();
-                        if (!(text == "") && (!(GetPropertyValue(lst[num2], propName).ToString() != "") || !(decimal.Parse(GetPropertyValue(lst[num2], propName).ToString()) == 0m)))
+                        string text = GetPropertyValue(lst[i], propName).ToString();
+                        if (text != "" && (GetPropertyValue(lst[i], propName).ToString() == "" || decimal.Parse(GetPropertyValue(lst[i], propName).ToString()) != 0m))
                         {
-                            num = decimal.Parse(GetPropertyValue(lst[num2], propName).ToString());
+                            bestValue = decimal.Parse(GetPropertyValue(lst[i], propName).ToString());
                             break;
                         }
                     }
@@ -1527,14 +1486,14 @@ namespace Basics.Customer.Business
             }
             else
             {
-                for (int num3 = 0; num3 < lst.Count; num3++)
+                for (int i = 0; i < lst.Count; i++)
                 {
-                    if ((system.SystemType == SystemType.IEEE && (isFloating || lst[num3].Floating)) || system.SystemType != SystemType.IEEE)
+                    if ((system.SystemType == SystemType.IEEE && (isFloating || lst[i].Floating)) || system.SystemType != SystemType.IEEE)
                     {
-                        string text = GetPropertyValue(lst[num3], propName).ToString();
-                        if (!(text == "") && (!(GetPropertyValue(lst[num3], propName).ToString() != "") || !(decimal.Parse(GetPropertyValue(lst[num3], propName).ToString()) == 0m)))
+                        string text = GetPropertyValue(lst[i], propName).ToString();
+                        if (text != "" && (GetPropertyValue(lst[i], propName).ToString() == "" || decimal.Parse(GetPropertyValue(lst[i], propName).ToString()) != 0m))
                         {
-                            num = decimal.Parse(GetPropertyValue(lst[num3], propName).ToString());
+                            bestValue = decimal.Parse(GetPropertyValue(lst[i], propName).ToString());
                             break;
                         }
                     }
@@ -1544,19 +1503,19 @@ namespace Basics.Customer.Business
             // two places, so the best scores 1 and the others score above 1. Example: prices 100,
             // 120 and 150 give 1, 1.2 and 1.5; topping-up intervals 10 and 8 give 1 and 1.25.
             // Empty or zero values, or no usable best, give 0.
-            for (int num4 = 0; num4 < lst.Count; num4++)
+            for (int i = 0; i < lst.Count; i++)
             {
-                if (num == 0m || GetPropertyValue(lst[num4], propName).ToString() == "" || (GetPropertyValue(lst[num4], propName).ToString() != "" && decimal.Parse(GetPropertyValue(lst[num4], propName).ToString()) == 0m))
+                if (bestValue == 0m || GetPropertyValue(lst[i], propName).ToString() == "" || (GetPropertyValue(lst[i], propName).ToString() != "" && decimal.Parse(GetPropertyValue(lst[i], propName).ToString()) == 0m))
                 {
-                    lst[num4].Ratio = 0m;
+                    lst[i].Ratio = 0m;
                 }
                 else if (isAscending)
                 {
-                    lst[num4].Ratio = Math.Round(decimal.Parse(GetPropertyValue(lst[num4], propName).ToString()) / num, 2);
+                    lst[i].Ratio = Math.Round(decimal.Parse(GetPropertyValue(lst[i], propName).ToString()) / bestValue, 2);
                 }
                 else
                 {
-                    lst[num4].Ratio = Math.Round(num / decimal.Parse(GetPropertyValue(lst[num4], propName).ToString()), 2);
+                    lst[i].Ratio = Math.Round(bestValue / decimal.Parse(GetPropertyValue(lst[i], propName).ToString()), 2);
                 }
             }
         }
@@ -1652,7 +1611,7 @@ namespace Basics.Customer.Business
         /// </summary>
         private void SetConnectorBetweenRows(Configuration configuration, StandModel standModel)
         {
-            _refDataServices.GetListConnectorsBetweenRow(configuration.Element, base._refDataContext, standModel);
+            _refDataServices.GetListConnectorsBetweenRow(configuration.Element, _refDataContext, standModel);
 
             var connectors = _refDataContext.LstConnectorBetweenRow;
             var selectedConnector = connectors.FirstOrDefault(c => c.CellVariantId == (configuration.WiringPrinciple.IsFrontAccess ? "FrontAccess" : "Conventional"))
