@@ -470,7 +470,7 @@ namespace Basics.Customer.Business
         public void FillNominalVoltagePcList(SystemStarting systemStarting)
         {
             systemStarting.NbNominalSystemVoltageList = new List<double>();
-            for (int i = Convert.ToInt32(70.0); i <= 85.0; i++)
+            for (int i = 70; i <= 85; i++)
             {
                 systemStarting.NbNominalSystemVoltageList.Add(i);
             }
